@@ -231,7 +231,7 @@ namespace Obmevik.ServiceOverhaul
             if (!Ready || !Game.VillagersService.Races.TryGetValue(race, out var members) || members.Count == 0) return 0;
             // Example: three members at food tiers 0, 1 and 2 give personal 0, 3 and 6, averaging
             // 3, plus the Monastery bonus.
-            return MonasteryBonus() + members.Average(v => PersonalResolve(v));
+            return MonasteryBonus() + (float)members.Average(v => PersonalResolve(v));
         }
         internal static float YieldBonus(Building building, string goodName)
         {
@@ -429,6 +429,14 @@ namespace Obmevik.ServiceOverhaul
             string output = ProductionContextPatch.OutputGood ?? recipe?.GetProducedGood();
             if (output != null) __result += Runtime.YieldBonus(building, output);
         }
+    }
+    [HarmonyPatch(typeof(ResolveService), nameof(ResolveService.GetResolveFor))]
+    static class ResolvePatch
+    {
+        /// <summary>
+        /// Adds the Monastery bonus and the race's average Feast Hall Resolve.
+        /// </summary>
+        static void Postfix(string race, ref float __result) => __result += Runtime.RaceResolve(race);
     }
     [HarmonyPatch(typeof(EffectsService), nameof(EffectsService.GetRelicWorkingTime))]
     static class EventSpeedPatch
