@@ -120,11 +120,11 @@ namespace Obmevik.ServiceOverhaul
             // Several sprites can share a name. The first is kept so ToDictionary doesn't throw on
             // duplicate keys.
             Dictionary<string, Sprite> sprites = Resources.FindObjectsOfTypeAll<Sprite>().GroupBy(sprite => sprite.name).ToDictionary(group => group.Key, group => group.First());
-            var iconReferenceFreeMarkers = new Dictionary<string, EffectModel>();
+            var markersByKind = new Dictionary<string, EffectModel>();
             // Reuse marker composites from earlier passes, keyed by kind. This keeps one marker
             // object per kind, shared by normal and Hallowed copies, and keeps the keys in Markers
             // stable for the display patches.
-            foreach (KeyValuePair<EffectModel, string> marker in Markers) iconReferenceFreeMarkers[marker.Value] = marker.Key;
+            foreach (KeyValuePair<EffectModel, string> marker in Markers) markersByKind[marker.Value] = marker.Key;
             foreach (InstitutionModel model in settings.Institutions)
             {
                 string kind = Rules.Kind(model.Name);
@@ -147,7 +147,7 @@ namespace Obmevik.ServiceOverhaul
                 if (Rules.Description(kind) != null)
                 {
                     EffectModel display;
-                    if (!iconReferenceFreeMarkers.TryGetValue(kind, out display))
+                    if (!markersByKind.TryGetValue(kind, out display))
                     {
                         var composite = ScriptableObject.CreateInstance<CompositeEffectModel>();
                         composite.name = IdFor(kind);
@@ -172,7 +172,7 @@ namespace Obmevik.ServiceOverhaul
                         composite.forceHideOnHUD = true;
                         display = composite;
                         Markers[display] = kind;
-                        iconReferenceFreeMarkers[kind] = display;
+                        markersByKind[kind] = display;
                     }
                     rewritten.Add(new InstitutionEffectModel { effect = display, minWorkers = model.WorkplacesCount });
                 }
