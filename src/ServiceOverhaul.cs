@@ -197,8 +197,8 @@ namespace Obmevik.ServiceOverhaul
             if (kind == "Feast Hall" || kind == "Tea Doctor")
             {
                 int well = 0, hearty = 0;
-                foreach (var caste in Game.VillagersService.Races.Values)
-                    foreach (Villager villager in caste)
+                foreach (var members in Game.VillagersService.Races.Values)
+                    foreach (Villager villager in members)
                     {
                         int tier = Rules.FoodTier(FoodCount(villager));
                         if (tier == 1) well++; else if (tier == 2) hearty++;
