@@ -19,7 +19,7 @@ using Object = UnityEngine.Object;
 
 namespace Obmevik.ServiceOverhaul
 {
-    [BepInPlugin("obmevik.serviceoverhaul", "Stronger Service Buildings", "1.0.1")]
+    [BepInPlugin(Id, "Stronger Service Buildings", "1.0.1")]
     public sealed class Plugin : BaseUnityPlugin
     {
         public const string Id = "obmevik.serviceoverhaul";
